@@ -252,8 +252,7 @@ namespace KeywordResearchNinja.Concrete
             object ResultObject = serializer.DeserializeObject(ResultJSON);
             // Element 1 of the outer JSON array is taken as the list of suggestion strings.
             object[] ResultsArray = ((object[])((object[])ResultObject)[1]);
-            // Starts at 1, so the first entry in the suggestion list is never added.
-            for (int i = 1; i < ResultsArray.Length; i++)
+            for (int i = 0; i < ResultsArray.Length; i++)
             {
                 var ResultString = (string)(ResultsArray[i]);
                 var Result = new SearchResult(ResultString);
@@ -268,7 +267,7 @@ namespace KeywordResearchNinja.Concrete
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             object ResultObject = serializer.DeserializeObject(ResultJSON);
             object[] ResultsArray = ((object[])((object[])ResultObject)[1]);
-            for (int i = 1; i < ResultsArray.Length; i++)
+            for (int i = 0; i < ResultsArray.Length; i++)
             {
                 var ResultString = (string)(ResultsArray[i]);
                 var Result = new SearchResult(ResultString);
@@ -283,7 +282,7 @@ namespace KeywordResearchNinja.Concrete
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             object ResultObject = serializer.DeserializeObject(ResultJSON);
             object[] ResultsArray = ((object[])((object[])ResultObject)[1]);
-            for (int i = 1; i < ResultsArray.Length; i++)
+            for (int i = 0; i < ResultsArray.Length; i++)
             {
                 var ResultString = (string)(ResultsArray[i]);
                 var Result = new SearchResult(ResultString);
@@ -299,9 +298,7 @@ namespace KeywordResearchNinja.Concrete
             // between entries.
             ResultJSON = StringFromTo(ResultJSON, "sug\":[","]");
             var ResultsArray = ResultJSON.Split(new string[] { "\",\"" }, StringSplitOptions.RemoveEmptyEntries);
-            // Starts at 1, so the first eBay suggestion is skipped, as it is for the other JSON
-            // sites.
-            for (int i = 1; i < ResultsArray.Length; i++)
+            for (int i = 0; i < ResultsArray.Length; i++)
             {
                 var ResultString = ResultsArray[i];
                 // Removes the quotes still left on the first and last entries after the split.
