@@ -342,17 +342,16 @@ namespace KeywordResearchNinja
         {
             try
             {
-                // Any clipboard error is swallowed. The count message in finally is always shown.
                 System.Windows.Clipboard.Clear();
                 StringBuilder outText = new StringBuilder();
                 foreach (var r in Items)
                     outText.AppendLine(r.Keyword);
                 System.Windows.Clipboard.SetText(outText.ToString());
-            }
-            catch { }
-            finally
-            {
                 System.Windows.MessageBox.Show(Items.Count + " items have been copied to the clipboard!", "Copy Complete", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+            catch
+            {
+                System.Windows.MessageBox.Show("Unable to copy to the clipboard!", "Error Copying", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
             }
         }
 

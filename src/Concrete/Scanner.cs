@@ -185,6 +185,7 @@ namespace KeywordResearchNinja.Concrete
             WebResponse response = request.GetResponse();
             System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream());
             string responsestring = reader.ReadToEnd();
+            response.Close();
             return responsestring;
         }
 

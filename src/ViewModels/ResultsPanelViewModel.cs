@@ -24,10 +24,11 @@ namespace KeywordResearchNinja.ViewModels
 
         /// <summary>
         /// Adds through the Dispatcher when one is given, so scans running on another thread do not
-        /// change the bound collection directly.
+        /// change the bound collection directly. A result that the filter hides is not added.
         /// </summary>
         internal void NotifyNewResult(SearchResult Result)
         {
+            if (!string.IsNullOrWhiteSpace(TextFilter) && !Result.Keyword.ToLower().Contains(TextFilter.ToLower())) return;
             if (Dispatcher != null)
             {
                 Dispatcher.BeginInvoke((Action)(() => { ResultsViewList.Add(Result); }));
