@@ -257,7 +257,7 @@ namespace KeywordResearchNinja
             BaseSearchTermTextBox.SelectAll();
         }
 
-        private void ClearAllButton_Click(object sender, RoutedEventArgs e)
+        private void DeleteAllButton_Click(object sender, RoutedEventArgs e)
         {
             // Counts the rows shown, so a filter that hides every row also reports no results.
             if (ResultsList.Items.Count == 0)
