@@ -131,7 +131,7 @@ namespace KeywordResearchNinja
 
         private void Window_ContentRendered(object sender, EventArgs e)
         {   
-            Title = "Keyword Ninja v " + App.AppVersion;
+            Title = App.AppName + " v " + App.AppVersion;
             // Stop, Pause and Resume bind their status text to the shared scanner.
             ScannerPanel.DataContext = Scanner;
             ResultOptionsPanel.DataContext = Scanner;
