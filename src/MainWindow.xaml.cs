@@ -39,7 +39,6 @@ namespace KeywordResearchNinja
             var existing = (from x in MasterResults where x.Keyword.ToLower() == Result.Keyword.ToLower() select x).FirstOrDefault();            
             if (existing == null)
             {
-                existing = Result;
                 MasterResults.Add(Result);
                 // Only new keywords reach the view. Merges below change the existing object in
                 // place and add no row.
